@@ -1,6 +1,11 @@
 using UnityEngine;
 using System.Collections;
 
+public enum APPSTATE
+{
+    LOGO, TITLE, GAME, CHARACTERSHOP
+}
+
 public class AppManager : MonoBehaviour
 {
     #region Attributes & Properties

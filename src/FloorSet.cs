@@ -1,6 +1,21 @@
 using UnityEngine;
 using System.Collections;
 
+public enum FLOORSET {
+	UP, DOWN, LEFT, RIGHT
+}
+
+public enum COLLISIONSTATE {
+	OK, FAIL, RESET
+}
+
+/// <summary>
+/// The order must match the traps array.
+/// </summary>
+public enum TRAP {
+	SPARK, AWL, FIRE, WATER
+}
+
 /// <summary>
 /// One tile with four sides indexed by MOVEWAY as 0 UP, 1 DOWN, 2 LEFT, 3 RIGHT. doorFrameSet,
 /// doorSet, effectSetOpen, effectSetLock and walls all use that order.

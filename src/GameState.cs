@@ -3,6 +3,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
+public enum PAUSESTATE
+{
+  PLAY, PAUSE, RESUME_ING
+}
+
 /// <summary>
 /// Game status
 /// Game state control code consists of this code and Update

@@ -1,5 +1,9 @@
 using UnityEngine;
 
+public enum DEADSTATE {
+	NORMAL, SPARK, BURN, WATER
+}
+
 public class Magma : MonoBehaviour {
 	public DEADSTATE deadState = DEADSTATE.BURN;
 	
