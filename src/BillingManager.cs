@@ -24,13 +24,18 @@ public class BillingManager : MonoBehaviour
         // The most recent Awake replaces instance, so only one BillingManager is reachable this
         // way.
         instance = this;
+        _products = NPSettings.Billing.Products;
     }
     void OnEnable()
     {
+        Billing.DidFinishProductsRequestEvent += BillingProductsRequestFinishedEvent;
+        Billing.DidFinishTransactionEvent += TransactionFinishedEvent;
     }
 
     void OnDisable()
     {
+        Billing.DidFinishProductsRequestEvent -= BillingProductsRequestFinishedEvent;
+        Billing.DidFinishTransactionEvent -= TransactionFinishedEvent;
     }
 
     //====================================================================================================
@@ -38,25 +43,22 @@ public class BillingManager : MonoBehaviour
     //====================================================================================================
     public void RequestBillingProducts(System.Collections.Generic.List<BillingProduct> products)
     {
-
+        NPBinding.Billing.RequestForBillingProducts(products);
     }
 
     public void RestoreCompletedTransactions()
     {
-        
+        NPBinding.Billing.RestoreCompletedTransactions();
     }
 
     public void BuyProduct(string _productIdentifier)
     {
-
+        NPBinding.Billing.BuyProduct(_productIdentifier);
     }
 
-    /// <summary>
-    /// Returns false for every identifier as written here.
-    /// </summary>
     public bool IsProductPurchased(string _productIdentifier)
     {
-        return false;
+        return NPBinding.Billing.IsProductPurchased(_productIdentifier);
     }
     //====================================================================================================
     //====================================================================================================

@@ -166,6 +166,7 @@ public class BonusCharacter : MonoBehaviour {
 	}
 	
 	public void ShowShareDialog () {
+		ShareManager.instance.ShareDialogWithScreenShot();
 	}
 
 	public void PlayButton () {

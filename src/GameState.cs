@@ -935,9 +935,9 @@ public class GameState : BaseState
   
   private void CheckWinAprizeMenu()
   {
-    // The prize menu needs strictly more coins than the price. Otherwise the earn menu shows, but
-    // only when a rewarded video is ready.
-    if( RecordManager.instance.coin > bonusCharacterObject.price )
+    // The prize menu needs at least the price in coins. Otherwise the earn menu shows, but only
+    // when a rewarded video is ready.
+    if( RecordManager.instance.coin >= bonusCharacterObject.price )
     {
       winAprizeMenu.SetActive(true);
       earnCoinMenu.SetActive(false);
@@ -971,8 +971,8 @@ public class GameState : BaseState
 		}
     
     // magmaStep indexes both speed tables, so it must stay between 0 and 4. Score 0-2 gives 0, 3-5
-    // gives 1, 6-9 gives 2, and 10-21 gives 4. At 22 or more the previous value stays. For
-    // example, score 12 uses 3.1 units/s, or 3.8 inside a multi chain.
+    // gives 1, 6-9 gives 2, 10-18 gives 3 and 19-21 gives 4. At 22 or more the previous value stays.
+    // For example, score 12 uses 3.0 units/s, or 3.7 inside a multi chain.
     if( RecordManager.instance.score < 3 )
     {
       magmaStep = 0;
@@ -984,7 +984,7 @@ public class GameState : BaseState
       magmaStep = 2;
     }else if( RecordManager.instance.score < 19 )
     {
-      magmaStep = 4;
+      magmaStep = 3;
     }else if( RecordManager.instance.score < 22 )
     {
       magmaStep = 4;

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public enum MOVEWAY
 {
-    UP,RIGHT,LEFT,DOWN
+    UP,DOWN,LEFT,RIGHT
 }
 
 /// <summary>
@@ -40,7 +40,7 @@ public class Player : MonoBehaviour
 
     public static Player instance { get; private set; }
     /// <summary>
-    /// Indexed by (int)MOVEWAY, so entries must follow UP, RIGHT, LEFT, DOWN.
+    /// Indexed by (int)MOVEWAY, so entries must follow UP, DOWN, LEFT, RIGHT.
     /// </summary>
     public Vector3[] walls;
 
@@ -107,7 +107,7 @@ public class Player : MonoBehaviour
         Hashtable hashScale = new Hashtable();
         if (lastMoveWay == MOVEWAY.LEFT || lastMoveWay == MOVEWAY.RIGHT)
         {
-            hashScale.Add("X", 2*scaleDefaultValue);
+            hashScale.Add("x", 2*scaleDefaultValue);
             hashScale.Add("y", scaleValue*scaleDefaultValue);
         }
         else

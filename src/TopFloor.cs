@@ -6,6 +6,7 @@ public class TopFloor : MonoBehaviour
 
     public void ShowWallsSide()
     {
+        WallsSideActivate(true);
     }
 
     public void HideWallsSide()
