@@ -97,10 +97,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A real HTTP GET, run in the background; a coroutine that yields it waits until isDone.</summary>
+    /// <summary>
+    /// A real HTTP GET, run in the background; a coroutine that yields it waits until isDone. Each request
+    /// takes HttpClient.DefaultProxy as it is then (from HTTP_PROXY), which can point it at a local server.
+    /// </summary>
     public class WWW
     {
-        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Task task;
         byte[] data;
         public string url { get; private set; }
@@ -116,6 +118,7 @@ namespace UnityEngine
         {
             try
             {
+                using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
                 using (var response = await client.GetAsync(url))
                 {
                     if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
