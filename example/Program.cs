@@ -12,6 +12,7 @@ public static class Program
     {
         int seed;
         var shell = new Shell(Scene.Build(int.TryParse(Environment.GetEnvironmentVariable("RANDOM_SEED"), out seed) ? seed : (int?)null));
+        shell.paced = true;
         string line;
         while ((line = System.Console.ReadLine()) != null)
         {
@@ -25,9 +26,27 @@ public static class Program
 public class Shell
 {
     public readonly Scene scene;
+    /// <summary>Frames take real time (1/60 s each), as on a phone; tests leave it off.</summary>
+    public bool paced;
+    readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
     int soundsShown;
 
     public Shell(Scene scene) { this.scene = scene; }
+
+    void Frame()
+    {
+        if (paced)
+        {
+            var due = TimeSpan.FromSeconds(Time.realtimeSinceStartup + Time.step) - clock.Elapsed;
+            if (due > TimeSpan.Zero) System.Threading.Thread.Sleep(due);
+        }
+        EngineHost.Frame();
+    }
+
+    void Run(float seconds)
+    {
+        for (int i = (int)Math.Round(seconds / Time.step); i > 0; i--) Frame();
+    }
 
     static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
@@ -41,8 +60,8 @@ public class Shell
             switch (args[0])
             {
                 case "quit": return false;
-                case "wait": EngineHost.Run(F(args[1])); break;
-                case "key": Input.PressKey(Key(args[1])); EngineHost.Frame(); break;
+                case "wait": Run(F(args[1])); break;
+                case "key": Input.PressKey(Key(args[1])); Frame(); break;
                 case "swipe": Swipe(F(args[1]), F(args[2])); break;
                 case "tap": Tap(args[1]); break;
                 case "click": Click(F(args[1]), F(args[2])); break;
@@ -78,11 +97,11 @@ public class Shell
     {
         var start = new Vector3(Screen.width / 2, Screen.height / 2, 0);
         Input.SetMouse(start, true, true);
-        EngineHost.Frame();
+        Frame();
         Input.SetMouse(start + new Vector3(dx, dy, 0), true, false);
-        EngineHost.Frame();
+        Frame();
         Input.SetMouse(start + new Vector3(dx, dy, 0), false, false);
-        EngineHost.Frame();
+        Frame();
     }
 
     /// <summary>A mouse click at (x, y) from the top left: OnGUI buttons under it and "Fire1" see it.</summary>
@@ -90,7 +109,7 @@ public class Shell
     {
         GUI.Click(x, y);
         Input.SetMouse(new Vector3(x, Screen.height - y, 0), true, true);
-        EngineHost.Frame();
+        Frame();
         Input.SetMouse(new Vector3(x, Screen.height - y, 0), false, false);
     }
 
@@ -100,14 +119,14 @@ public class Shell
         if (!scene.buttons.TryGetValue(name, out button)) System.Console.WriteLine("tap: no button " + name);
         else if (!button.Key.activeInHierarchy) System.Console.WriteLine("tap: " + name + " is not shown");
         else button.Value();
-        EngineHost.Frame();
+        Frame();
     }
 
     void Center(int index)
     {
         if (!scene.shopGrid.gameObject.activeInHierarchy) System.Console.WriteLine("center: the shop is not shown");
         else scene.shopGrid.CenterOn(scene.shopGrid.transform.GetChild(index));
-        EngineHost.Frame();
+        Frame();
     }
 
     /// <summary>What Unity's SendMessage does, for handlers no button reaches; a returned value is printed.</summary>
@@ -124,7 +143,7 @@ public class Shell
             var result = m.Invoke(c, values);
             if (m.ReturnType != typeof(void)) System.Console.WriteLine(method + " returned " + result);
         }
-        EngineHost.Frame();
+        Frame();
     }
 
     /// <summary>App state, shown panels, shown labels, the current floor, positions and the sounds since the last call.</summary>
