@@ -66,12 +66,13 @@ public class Shell
                 case "tap": Tap(args[1]); break;
                 case "click": Click(F(args[1]), F(args[2])); break;
                 case "center": Center(int.Parse(args[1])); break;
-                case "send": Send(args[1], args[2], args.Length > 3 ? args[3] : null); break;
+                case "send": Send(args[1], args[2], args.Skip(3).ToArray()); break;
                 case "state": System.Console.Write(State()); break;
                 default: System.Console.WriteLine("unknown command: " + args[0]); break;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException
+            || e is InvalidCastException || e is TargetParameterCountException)
         {
             System.Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
         }
@@ -130,7 +131,7 @@ public class Shell
     }
 
     /// <summary>What Unity's SendMessage does, for handlers no button reaches; a returned value is printed.</summary>
-    void Send(string objectName, string method, string arg)
+    void Send(string objectName, string method, string[] args)
     {
         var target = EngineHost.allObjects.FirstOrDefault(o => o.name == objectName);
         if (target == null) { System.Console.WriteLine("send: no object " + objectName); return; }
@@ -139,7 +140,9 @@ public class Shell
             var m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (m == null) continue;
             var ps = m.GetParameters();
-            object[] values = ps.Length == 0 ? null : new[] { Convert.ChangeType(arg, ps[0].ParameterType, CultureInfo.InvariantCulture) };
+            if (args.Length > ps.Length) throw new TargetParameterCountException(method + " takes " + ps.Length + " argument(s)");
+            object[] values = ps.Select((p, i) => i >= args.Length ? null : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i], true)
+                : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
             var result = m.Invoke(c, values);
             if (m.ReturnType != typeof(void)) System.Console.WriteLine(method + " returned " + result);
         }
