@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -111,14 +112,14 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            task = Fetch();
+            task = Fetch(HttpClient.DefaultProxy);
         }
 
-        async Task Fetch()
+        async Task Fetch(IWebProxy proxy)
         {
             try
             {
-                using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
+                using (var client = new HttpClient(new HttpClientHandler { Proxy = proxy }) { Timeout = TimeSpan.FromSeconds(10) })
                 using (var response = await client.GetAsync(url))
                 {
                     if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;

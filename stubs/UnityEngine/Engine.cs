@@ -102,6 +102,9 @@ namespace UnityEngine
         /// <summary>Forgets every object, coroutine, tween and input, and restarts time: a new scene.</summary>
         public static void Reset()
         {
+            // Unloading the old scene: its behaviours get OnDisable, so they drop their static event handlers.
+            foreach (var go in objects.ToArray())
+                if (go.transform.parent == null && go.activeSelf) go.SetActive(false);
             objects.Clear();
             coroutines.Clear();
             contacts.Clear();
@@ -286,7 +289,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Calls a method by name with an optional argument; an IEnumerator result is started as a coroutine.</summary>
+        /// <summary>Calls a method by name with an optional argument and returns its result.</summary>
         internal static object CallByName(MonoBehaviour b, string name, object value)
         {
             var m = Find(b.GetType(), name);

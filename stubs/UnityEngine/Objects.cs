@@ -89,7 +89,9 @@ namespace UnityEngine
             foreach (var c in components.ToArray())
             {
                 var b = c as MonoBehaviour;
-                if (b != null && !b.destroyed) EngineHost.CallByName(b, methodName, value);
+                if (b == null || b.destroyed) continue;
+                var routine = EngineHost.CallByName(b, methodName, value) as IEnumerator;
+                if (routine != null) b.StartCoroutine(routine);
             }
         }
     }
