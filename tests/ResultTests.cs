@@ -85,8 +85,9 @@ public class ResultTests
             Assert.True(gift >= 200 && gift <= 500 && gift % 50 == 0);
             Assert.Contains("GiftAmount=\"" + gift + ":c\"", p.State());
             Assert.False(p.game.freeGiftObject.transform.GetChild(0).gameObject.activeSelf);
-            p.Do("click 600 1000");
+            p.Do("key esc");
             Assert.Equal("panels: GameUI, Result, ResultCharacter, EarnCoins, RateUs, NewBest", Panels(p));
+            Assert.Equal(APPSTATE.GAME, p.scene.app.appState);
         }
     }
 
