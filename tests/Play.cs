@@ -38,5 +38,10 @@ public sealed class Play : IDisposable
     public GameState game { get { return scene.game; } }
     public RecordManager record { get { return RecordManager.instance; } }
 
-    public void Dispose() { Console.SetOut(console); }
+    /// <summary>Game code threw nothing while the test ran.</summary>
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        Assert.Empty(EngineHost.errors);
+    }
 }
