@@ -4,11 +4,8 @@ using System.Collections.Generic;
 
 namespace GoogleMobileAds
 {
-    // What was shown, in order ("banner ID", "interstitial ID"), for tests.
-    public static class ShownAds
+    static class ShownAds
     {
-        public static readonly List<string> All = new List<string>();
-
         internal static void Print(string message) { UnityEngine.Debug.Log("GoogleMobileAds: " + message); }
     }
 }
@@ -64,9 +61,6 @@ namespace GoogleMobileAds.Api
         private readonly AdSize size;
         private readonly AdPosition position;
 
-        public bool isLoaded { get; private set; }
-        public bool isShown { get; private set; }
-
         public BannerView(string adUnitId, AdSize size, AdPosition position)
         {
             this.adUnitId = adUnitId;
@@ -76,22 +70,16 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            isLoaded = true;
-            isShown = true;
-            ShownAds.All.Add("banner " + adUnitId);
             ShownAds.Print(string.Format("banner \"{0}\" {1} at {2} loaded and shown ({3})", adUnitId, size, position, request));
         }
 
         public void Show()
         {
-            isShown = true;
-            ShownAds.All.Add("banner " + adUnitId);
             ShownAds.Print(string.Format("banner \"{0}\" shown", adUnitId));
         }
 
         public void Hide()
         {
-            isShown = false;
             ShownAds.Print(string.Format("banner \"{0}\" hidden", adUnitId));
         }
     }
@@ -132,7 +120,6 @@ namespace GoogleMobileAds.Api
                 return;
             }
             loaded = false;
-            ShownAds.All.Add("interstitial " + adUnitId);
             ShownAds.Print(string.Format("interstitial \"{0}\" shown", adUnitId));
         }
     }

@@ -68,8 +68,6 @@ namespace UnityEngine
 
         internal static void Reload() { values = null; }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
         public static int GetInt(string key, int defaultValue = 0)
         {
             string v;
@@ -80,12 +78,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value)
         {
             Values[key] = value.ToString();
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
             Save();
         }
 

@@ -97,7 +97,6 @@ namespace UnityEngine
         static int phase = UpdatePhase;
 
         public static readonly List<string> errors = new List<string>();
-        public static event Action frameEnded;
 
         /// <summary>Forgets every object, coroutine, tween and input, and restarts time: a new scene.</summary>
         public static void Reset()
@@ -110,7 +109,6 @@ namespace UnityEngine
             contacts.Clear();
             colliderIds.Clear();
             errors.Clear();
-            frameEnded = null;
             fixedTime = 0;
             Time.time = 0;
             Time.realtimeSinceStartup = 0;
@@ -162,7 +160,6 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
             Input.EndFrame();
             GUI.EndFrame();
-            if (frameEnded != null) frameEnded();
         }
 
         static bool Ready(Coroutine c)

@@ -122,7 +122,6 @@ namespace UnityEngine
             }
         }
         internal override bool isEnabled { get { return _enabled; } }
-        public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour

@@ -9,8 +9,7 @@ public class iTween : MonoBehaviour
 {
     public enum EaseType
     {
-        linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInExpo, easeOutExpo, easeInOutExpo,
-        easeInElastic, easeOutElastic, spring, punch
+        linear, easeOutQuad, easeInExpo, easeOutExpo, easeOutElastic
     }
 
     enum Kind { Move, Scale, Rotate }
@@ -120,17 +119,13 @@ public class iTween : MonoBehaviour
     {
         switch (type)
         {
-            case EaseType.easeInQuad: return t * t;
             case EaseType.easeOutQuad: return t * (2 - t);
-            case EaseType.easeInOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
             case EaseType.easeInExpo: return t <= 0 ? 0 : (float)Math.Pow(2, 10 * (t - 1));
             case EaseType.easeOutExpo: return 1 - (float)Math.Pow(2, -10 * t);
-            case EaseType.easeInOutExpo:
-                return t < 0.5f ? 0.5f * (float)Math.Pow(2, 20 * t - 10) : 1 - 0.5f * (float)Math.Pow(2, 10 - 20 * t);
             case EaseType.easeOutElastic:
                 const float period = 0.3f;
                 return (float)(Math.Pow(2, -10 * t) * Math.Sin((t - period / 4) * 2 * Math.PI / period) + 1);
-            default: return t; // linear; spring, punch and easeInElastic are not used by the game
+            default: return t;
         }
     }
 }
