@@ -89,7 +89,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<Tuple<Type, string>, MethodInfo> methodCache = new Dictionary<Tuple<Type, string>, MethodInfo>();
         static readonly HashSet<long> contacts = new HashSet<long>();
         static readonly Dictionary<Collider, int> colliderIds = new Dictionary<Collider, int>();
         static double fixedTime;
@@ -260,7 +260,7 @@ namespace UnityEngine
 
         static MethodInfo Find(Type type, string name)
         {
-            string key = type.FullName + "." + name;
+            var key = Tuple.Create(type, name);
             MethodInfo m;
             if (methodCache.TryGetValue(key, out m)) return m;
             for (var t = type; t != null && m == null; t = t.BaseType)
@@ -270,38 +270,20 @@ namespace UnityEngine
             return m;
         }
 
-        static object Call(Component c, string name, params object[] args)
+        /// <summary>Calls a method by name, with the argument if it takes one, and returns its result.</summary>
+        internal static object Call(Component c, string name, object value = null)
         {
             var m = Find(c.GetType(), name);
             if (m == null) return null;
             try
             {
-                var ps = m.GetParameters();
-                return m.Invoke(c, ps.Length == 0 ? null : args);
+                return m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
             }
             catch (TargetInvocationException e)
             {
                 Report(c, name, e.InnerException);
                 return null;
             }
-        }
-
-        /// <summary>Calls a method by name with an optional argument and returns its result.</summary>
-        internal static object CallByName(MonoBehaviour b, string name, object value)
-        {
-            var m = Find(b.GetType(), name);
-            if (m == null) return null;
-            object result;
-            try
-            {
-                result = m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { value });
-            }
-            catch (TargetInvocationException e)
-            {
-                Report(b, name, e.InnerException);
-                return null;
-            }
-            return result;
         }
 
         static void Report(Component c, string where, Exception e)
@@ -330,7 +312,7 @@ namespace UnityEngine
         internal static IEnumerator InvokeLater(MonoBehaviour b, string method, float time)
         {
             yield return new WaitForSeconds(time);
-            CallByName(b, method, null);
+            Call(b, method);
         }
 
         internal static void StopCoroutines(MonoBehaviour owner, string methodName)

@@ -90,7 +90,7 @@ namespace UnityEngine
             {
                 var b = c as MonoBehaviour;
                 if (b == null || b.destroyed) continue;
-                var routine = EngineHost.CallByName(b, methodName, value) as IEnumerator;
+                var routine = EngineHost.Call(b, methodName, value) as IEnumerator;
                 if (routine != null) b.StartCoroutine(routine);
             }
         }
@@ -130,7 +130,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            var routine = EngineHost.CallByName(this, methodName, value) as IEnumerator;
+            var routine = EngineHost.Call(this, methodName, value) as IEnumerator;
             return routine == null ? null : EngineHost.StartCoroutine(this, routine, methodName);
         }
         public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, methodName); }
