@@ -15,7 +15,7 @@ public class UITexture : MonoBehaviour { public Texture2D mainTexture; }
 
 public class UICamera : MonoBehaviour
 {
-    public class MouseOrTouch { public Vector2 pos; }
+    public class MouseOrTouch { }
     public static bool isOverUI;
     public static MouseOrTouch currentTouch;
 }
@@ -25,14 +25,12 @@ public class UICenterOnChild : MonoBehaviour
 {
     public delegate void OnCenterCallback(GameObject centeredObject);
     public OnCenterCallback onCenter;
-    public GameObject centeredObject { get; private set; }
 
     public void CenterOn(Transform target)
     {
         var p = transform.localPosition;
         p.x = -target.localPosition.x * transform.localScale.x;
         transform.localPosition = p;
-        centeredObject = target.gameObject;
         if (onCenter != null) onCenter(target.gameObject);
     }
 }
