@@ -26,7 +26,7 @@ public class Deco : MonoBehaviour {
 		if (Random.Range(0, 10) < 6) {
 			// The range index+1 .. index+Length-1 taken modulo Length never gives index. With 4
 			// items and index 1, the result is 2, 3 or 0.
-			int nextIndex = (Random.Range(index+1, index+1+decoObject.Length))%(decoObject.Length);
+			int nextIndex = (Random.Range(index+1, index+decoObject.Length))%(decoObject.Length);
 			decoObject[nextIndex].SetActive(true);
 		}
 	}

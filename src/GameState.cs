@@ -184,6 +184,7 @@ public class GameState : BaseState
     // Initialize game state
 		
 		pauseState = PAUSESTATE.PLAY;
+		Time.timeScale = 1;
 		pauseObject.SetActive(false);
 		// Request ads
 		GoogleMobileAdsManager.instance.RequestInterstitial();
@@ -909,6 +910,7 @@ public class GameState : BaseState
     
 		bonusCharacterObject.gameObject.SetActive(false);
     freeGiftObject.SetActive(false);
+    resultCharacterPanel.SetActive(true);
     
     CheckWinAprizeMenu();
 		

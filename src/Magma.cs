@@ -18,7 +18,7 @@ public class Magma : MonoBehaviour {
 		if (other.gameObject.layer == gameObject.layer)
 			return;
 		
-		GameState.instance.player.DeadByObstacle(other.transform.position, deadState);
+		GameState.instance.player.DeadByObstacle(transform.position, deadState);
 	}
 
 	/// <summary>
@@ -31,6 +31,6 @@ public class Magma : MonoBehaviour {
 		if (other.gameObject.layer == gameObject.layer)
 			return;
 		
-		GameState.instance.player.DeadByObstacle(other.transform.position, deadState);
+		GameState.instance.player.DeadByObstacle(transform.position, deadState);
 	}
 }

@@ -27,8 +27,8 @@ public class ShopCharacter : MonoBehaviour {
             // Example: distance 30 with offset 75 gives 0.4, so scale 1.6 and z offset -60.
             var scale = distance / _scaleOffset;
 
-            // Exactly 0, or 1 and beyond, falls back to the origin and scale 1.
-            if( scale > 0.0f && scale < 1.0f)
+            // 1 and beyond falls back to the origin and scale 1.
+            if( scale >= 0.0f && scale < 1.0f)
             {
                 transform.localPosition = _originPosition + new Vector3(0.0f, 0.0f, -Mathf.Lerp(0.0f, _frontOffset, 1.0f - scale));
                 transform.localScale = Vector3.one * Mathf.Lerp(1.0f, 2.0f, 1.0f - scale);

@@ -167,6 +167,20 @@ public class PlayTests
         }
     }
 
+    [Theory]
+    [InlineData(5, 1.04f)] // seed: spark on the left
+    [InlineData(6, -1.04f)] // seed: spark on the right
+    public void Job9_SparkThrowsThePlayerAwayFromTheTrap(int seed, float x)
+    {
+        using (var p = new Play(seed))
+        {
+            p.Do("wait 6", "tap PlayGame");
+            Walk(p, 6).Do("wait 2");
+            Assert.True(p.scene.player.sparkCharacter.activeSelf);
+            Assert.Equal(x, p.scene.player.transform.position.x, 2);
+        }
+    }
+
     [Fact]
     public void Job10_CoinOnTheSeventhMoveIsCollected()
     {
@@ -215,6 +229,20 @@ public class PlayTests
             Assert.NotEqual(magma, Magma(p));
             p.Do("key esc");
             Assert.Equal(0, Time.timeScale);
+        }
+    }
+
+    [Fact]
+    public void Job11_RoundLeftPausedAfterDeathStartsTheNextRunning()
+    {
+        using (var p = new Play())
+        {
+            p.ToGame().Do("key up", "wait 2.5");
+            Assert.True(p.game.isDead);
+            p.Do("tap PauseGame", "key esc");
+            Assert.Contains("state TITLE", p.State());
+            p.Do("tap PlayGame");
+            Assert.Equal(1, Time.timeScale);
         }
     }
 

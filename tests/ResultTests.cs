@@ -111,6 +111,7 @@ public class ResultTests
             Assert.Equal(n, (int)p.record.characterIndex);
             Assert.True(p.scene.player.characters[n].activeSelf);
             p.Do("key up", "wait 4.5");
+            Assert.Equal("panels: GameUI, Result, ResultCharacter, EarnCoins, RateUs, FreeGift", Panels(p));
             Assert.True(p.game.charactersResult[n].activeSelf);
             Assert.False(p.game.charactersResult[0].activeSelf);
         }
@@ -183,6 +184,7 @@ public class ResultTests
         using (var p = new Play().Do("wait 3.1", "click 10 10", "click 10 120", "click 10 230", "click 10 340"))
         {
             Assert.Contains("notification types registered: Badge, Sound, Alert", p.Output);
+            Assert.DoesNotContain("interstitial", p.Output);
             var s = NPBinding.NotificationService.Scheduled.Select(x => (int)Math.Round((x.FireDate - DateTime.Now).TotalSeconds));
             Assert.Equal(new[] { 1, 10, 60 }, s);
             p.Do("click 120 10");

@@ -235,6 +235,7 @@ public class TitleTests
     public void Job25_AdsDemoButtonsAndAdsHeight()
     {
         int layout = AndroidJavaObject.screenLayout;
+        Environment.SetEnvironmentVariable("ADS_DEMO", "1");
         try
         {
             using (var p = new Play())
@@ -243,6 +244,7 @@ public class TitleTests
                 p.Do("wait 3.1", "click 60 170");
                 Assert.DoesNotContain("interstitial", p.Output);
                 p.Do("click 60 60");
+                Assert.DoesNotContain("notification", p.Output);
                 var ad = "interstitial \"INSERT_ANDROID_INTERSTITIAL_AD_UNIT_ID_HERE\" ";
                 Assert.Contains(ad + "loaded", p.Output);
                 Assert.True(ads.IsReadyInterstial());
@@ -261,7 +263,7 @@ public class TitleTests
                 Assert.Contains("GetAdsHeight returned 50\nGetAdsHeight returned 90", p.Output);
             }
         }
-        finally { AndroidJavaObject.screenLayout = layout; }
+        finally { AndroidJavaObject.screenLayout = layout; Environment.SetEnvironmentVariable("ADS_DEMO", null); }
     }
 
     [Fact]
@@ -275,6 +277,8 @@ public class TitleTests
                 "send GoogleAnalysticsManager LogCurrentScene Shop");
             Assert.Contains("GoogleAnalytics: event hit \"Achievement\" \"Unlocked\" \"First\" value 1\n"
                 + "GoogleAnalytics: event hit \"Hire Hero\" \"Hire\" \"Bob\" value 1\nGoogleAnalytics: screen hit \"Shop\"", p.Output);
+            p.Do("send GoogleAnalysticsManager LogSomething");
+            Assert.EndsWith("send: no method LogSomething on GoogleAnalysticsManager\n", p.Output);
         }
     }
 
@@ -332,6 +336,8 @@ public class TitleTests
         {
             p.Do("wait 3.1", "tap CharacterShop", "wait 0.1", "center 2");
             var grid = p.scene.shopGrid.transform;
+            Assert.Equal(Vector3.one * 2, grid.GetChild(2).localScale);
+            Assert.Equal(-100f, grid.GetChild(2).localPosition.z, 3);
             grid.localPosition = new Vector3(-270, 0, 0);
             p.Do(Frame);
             Assert.Equal(Vector3.one * 1.6f, grid.GetChild(2).localScale);
@@ -343,7 +349,7 @@ public class TitleTests
     [Fact]
     public void Job27_DoorOpeningPopsEffectsPicksDecoPulsesTint()
     {
-        using (var p = new Play())
+        using (var p = new Play(3)) // seed: two decos
         {
             var mat = p.game.doorOpenEffectMat;
             p.Do("wait 3.1");
@@ -366,8 +372,7 @@ public class TitleTests
                     seen[e].Add(e.transform.localScale);
                 }
             }
-            // seed 1: one deco
-            Assert.Contains(floor.deco.decoObject, d => d.activeSelf);
+            Assert.Equal(2, floor.deco.decoObject.Count(d => d.activeSelf));
             Assert.Contains(floor.effectSetOpen[(int)floor._openWay], seen.Keys);
             Assert.Contains(floor.effectSetLock[(int)MOVEWAY.DOWN], seen.Keys);
             foreach (var e in seen)
