@@ -135,10 +135,12 @@ public class Shell
     {
         var target = EngineHost.allObjects.FirstOrDefault(o => o.name == objectName);
         if (target == null) { System.Console.WriteLine("send: no object " + objectName); return; }
+        bool found = false;
         foreach (var c in target.GetComponents<MonoBehaviour>())
         {
             var m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (m == null) continue;
+            found = true;
             var ps = m.GetParameters();
             if (args.Length > ps.Length) throw new TargetParameterCountException(method + " takes " + ps.Length + " argument(s)");
             object[] values = ps.Select((p, i) => i >= args.Length ? null : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i], true)
@@ -146,6 +148,7 @@ public class Shell
             var result = m.Invoke(c, values);
             if (m.ReturnType != typeof(void)) System.Console.WriteLine(method + " returned " + result);
         }
+        if (!found) { System.Console.WriteLine("send: no method " + method + " on " + objectName); return; }
         Frame();
     }
 
