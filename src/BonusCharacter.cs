@@ -70,6 +70,10 @@ public class BonusCharacter : MonoBehaviour {
 	}
 
 	void OnDisable () {
+		// A draw cut short here gets no character, so its coins are given back.
+		if (openBoxProcessFuncState != null) {
+			RecordManager.instance.coin += price;
+		}
 		charactersTween[lastCharacter].gameObject.SetActive(false);
 		character.SetActive(false);
 	}

@@ -174,17 +174,14 @@ public class GameServiceManager : MonoBehaviour
             if ( point >= (i+1) * 10 && RecordManager.instance.IsClearAchievement( i ) == false )
             {
                 ReportProgress( achievementIDList_android[i], 1);
-
-                // Marked cleared right after the call, before its callback runs. A report that
-                // later fails is still saved as cleared and is never sent again by this loop.
-                RecordManager.instance.SaveAchievements(i);
             }
         }
     }
 
 	public void ReportProgress(string _achievementID, int point)													
 	{
-		// The callback only logs. Failures are not passed back to the caller.
+		// An achievement is saved as cleared only once its report succeeds, so a failed one is sent
+		// again.
 		NPBinding.GameServices.ReportProgressWithID(_achievementID, point, (bool _status, string _error) => {
 			//====================================================================================================
 			// Check for error
@@ -192,6 +189,7 @@ public class GameServiceManager : MonoBehaviour
 			if (_status)
 			{                                                                                                         
 				Debug.Log(string.Format("Successfully reported points={0} to achievement with ID={1}.", point, _achievementID));
+				RecordManager.instance.SaveAchievements(System.Array.IndexOf(achievementIDList_android, _achievementID));
 			}
 			else
 			{

@@ -17,6 +17,7 @@ public class GoogleMobileAdsManager : MonoBehaviour
 
 	private BannerView bannerView;
 	private InterstitialAd interstitial;
+	private string interstitialAdsId;
 
 	private float interstitalShowTime;
 	
@@ -35,9 +36,11 @@ public class GoogleMobileAdsManager : MonoBehaviour
 	void InitAdmob()
 	{
 		#if UNITY_ANDROID
-		string interstitialAdsId = interstitalAdsId_Android;
+		interstitialAdsId = interstitalAdsId_Android;
 		#elif UNITY_IOS
-        string interstitialAdsId = interstitalAdsId_iOS;
+        interstitialAdsId = interstitalAdsId_iOS;
+		#else
+		interstitialAdsId = "unexpected_platform";
 		#endif
 
 		interstitial = new InterstitialAd(interstitialAdsId);
@@ -47,9 +50,11 @@ public class GoogleMobileAdsManager : MonoBehaviour
 		string bannerAdsId = bannerAdsId_Android;
 		#elif UNITY_IOS
         string bannerAdsId = bannerAdsId_iOS;
+		#else
+		string bannerAdsId = "unexpected_platform";
 		#endif
 		
-		bannerView = new BannerView(bannerAdsId, AdSize.Banner, AdPosition.Bottom);
+		bannerView = new BannerView(bannerAdsId, AdSize.SmartBanner, AdPosition.Bottom);
 
 		interstitalShowTime = Time.time;
 	}
@@ -72,6 +77,13 @@ public class GoogleMobileAdsManager : MonoBehaviour
 		}
 		
 		AdRequest adRequest = adRequestBuilder.Build();
+
+		// An interstitial shows only once, so each request loads a new one.
+		interstitial.AdLoaded -= interstitialReceivedAdEvent;
+		interstitial.AdFailedToLoad -= interstitialFailedToReceiveAdEvent;
+		interstitial = new InterstitialAd(interstitialAdsId);
+		interstitial.AdLoaded += interstitialReceivedAdEvent;
+		interstitial.AdFailedToLoad += interstitialFailedToReceiveAdEvent;
 
 		// Load the interstitial with the request.
 		interstitial.LoadAd(adRequest);
@@ -179,6 +191,10 @@ public class GoogleMobileAdsManager : MonoBehaviour
 		AndroidJavaObject obj3 = obj2.Call<AndroidJavaObject>("getConfiguration");
 
 		bool isTablet = IsTablet(obj3.Get<int>("screenLayout"));
+		obj3.Dispose();
+		obj2.Dispose();
+		obj1.Dispose();
+		class1.Dispose();
 		if(isTablet)
 		{
 			useHeight = 90;

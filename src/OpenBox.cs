@@ -12,9 +12,9 @@ public class OpenBox : MonoBehaviour {
 	
 	public TweenScale uiLabelTween;
 	
-	void Start () {
+	void Awake () {
 		// Shaking is relative to this position, and OpenBoxProcess restores it when the shake
-		// ends.
+		// ends. Awake runs before OnEnable starts the first shake.
 		oldPos = transform.localPosition;
 	}
 

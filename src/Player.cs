@@ -236,33 +236,33 @@ public class Player : MonoBehaviour
 
             Vector3[] path = new Vector3[3];
 
-            Vector3 nextTargetPos = transform.position;
+            Vector3 nextTargetPos = transform.localPosition;
             // Spark on the right (x > 0.5) pushes the player away and ends 2 units left. A spark
             // on the left ends 2 units right. Otherwise the player only shifts 1 unit right.
             if (dirVec.x > 0.5f)
             {
-                nextTargetPos = transform.position - dirVec*1f;
+                nextTargetPos = transform.localPosition - dirVec*1f;
                 nextTargetPos += Vector3.forward;
 
-                path[2] = transform.position - Vector3.right * 2;
+                path[2] = transform.localPosition - Vector3.right * 2;
             }
             else if (dirVec.x < -0.5f)
             {
-                nextTargetPos = transform.position - dirVec*1f;
+                nextTargetPos = transform.localPosition - dirVec*1f;
                 nextTargetPos += Vector3.forward;
 
-                path[2] = transform.position - Vector3.left * 2;
+                path[2] = transform.localPosition - Vector3.left * 2;
             }
             else
             {
                 nextTargetPos.x += 1f;
                 
-                path[2] = transform.position + Vector3.right; 
+                path[2] = transform.localPosition + Vector3.right; 
             }
 			// The curve's control point is lifted to z = 3, like the other death arcs.
 			nextTargetPos.z = 3.0f;
 
-            path[0] = transform.position;
+            path[0] = transform.localPosition;
             path[1] = nextTargetPos;
 
             iTween.StopByName("ScalePlayer");

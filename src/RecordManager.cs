@@ -98,7 +98,7 @@ public class RecordManager : MonoBehaviour
         
         // Character 0 is owned by default. Ownership slots run 0 to 299.
         _characterIndx[0] = ObscuredPrefs.GetBool("character_0", true);
-        for (int i = 2; i < 300; i++)
+        for (int i = 1; i < 300; i++)
         {
             _characterIndx[i] = ObscuredPrefs.GetBool("character_" + i, false);
         }

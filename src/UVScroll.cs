@@ -8,7 +8,7 @@ public class UVScroll : MonoBehaviour
 
     void Update() 
     {
-        uvOffset += uvAnimationRate;
+        uvOffset += uvAnimationRate * Time.deltaTime;
         mat.mainTextureOffset = uvOffset;
     }
 }

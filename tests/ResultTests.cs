@@ -84,6 +84,7 @@ public class ResultTests
             int gift = p.record.coin;
             Assert.True(gift >= 200 && gift <= 500 && gift % 50 == 0);
             Assert.Contains("GiftAmount=\"" + gift + ":c\"", p.State());
+            Assert.Equal(Vector3.zero, p.game.freeGiftObject.transform.localPosition);
             Assert.False(p.game.freeGiftObject.transform.GetChild(0).gameObject.activeSelf);
             p.Do("key esc");
             Assert.Equal("panels: GameUI, Result, ResultCharacter, EarnCoins, RateUs, NewBest", Panels(p));
@@ -114,6 +115,25 @@ public class ResultTests
             Assert.Equal("panels: GameUI, Result, ResultCharacter, EarnCoins, RateUs, FreeGift", Panels(p));
             Assert.True(p.game.charactersResult[n].activeSelf);
             Assert.False(p.game.charactersResult[0].activeSelf);
+        }
+    }
+
+    [Fact]
+    public void BonusDrawCutShortGivesTheCoinsBack()
+    {
+        using (var p = Start(500).Do("tap ShowFreeCharacter", "tap TapToGetCharacter", "wait 0.2", "key 2"))
+            Assert.Equal(500, p.record.coin);
+    }
+
+    [Fact]
+    public void AchievementWhoseReportFailsIsSentAgain()
+    {
+        using (var p = new Play().Do("wait 3.1"))
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            Assert.False(Die(p, 9).record.IsClearAchievement(0));
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Assert.True(Die(p.Do("tap GoToTitle"), 9).record.IsClearAchievement(0));
         }
     }
 
@@ -164,6 +184,7 @@ public class ResultTests
         {
             Die(p, 9, 600).Do("tap ShowReview", "tap ShowFreeGift", "wait 2", "click 600 1000");
             p.Do("tap ShowFreeCharacter", "tap TapToGetCharacter", "wait 1.2", "tap PlayButton");
+            p.record.SaveCharacter(1);
             coin = p.record.coin;
             n = p.record.characterIndex;
             gift = p.record.FreeGiftTime();
@@ -174,6 +195,7 @@ public class ResultTests
                     new object[] { r.bestscore, r.coin, (int)r.characterIndex, r.HaveCharacter(n), r.IsClearAchievement(0), (int)r.freeGiftIndex,
                         r.FreeGiftTime(), r.writeReview, SoundManager.instance.musicMute, SoundManager.instance.sfxMute });
                 Assert.False(r.IsClearAchievement(1));
+                Assert.True(r.HaveCharacter(1));
             }
         }
     }

@@ -251,6 +251,8 @@ public class TitleTests
                 p.Do("click 60 170");
                 Assert.Contains(ad + "shown", p.Output);
                 Assert.False(ads.IsReadyInterstial());
+                p.Do("click 60 60", "click 60 170");
+                Assert.Equal(2, p.Output.Split(ad + "shown").Length - 1);
                 int from = p.Output.Length;
                 p.Do("click 60 280", "click 60 390", "click 60 500");
                 var lines = p.Output.Substring(from).Split('\n').Where(l => l.StartsWith("GoogleMobileAds")).ToArray();
@@ -296,7 +298,7 @@ public class TitleTests
             var names = new List<string>();
             for (int i = 0; i < 120; i++) { p.Do(Frame); names.Add(sprite.spriteName); }
             Assert.NotEqual(euler, coin.localEulerAngles);
-            Assert.Equal(offset + 120, lava.mainTextureOffset.x);
+            Assert.Equal(offset + 2, lava.mainTextureOffset.x, 3);
             var changes = Enumerable.Range(1, 119).Where(i => names[i] != names[i - 1]).ToArray();
             Assert.Equal(6, changes.Length);
             Assert.All(changes.Zip(changes.Skip(1), (a, b) => b - a), d => Assert.InRange(d, 17, 19));

@@ -16,14 +16,14 @@ namespace GoogleMobileAds.Api
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
+        // The screen's full width, its height chosen by the device.
+        public static readonly AdSize SmartBanner = new AdSize("smart banner");
 
-        public int Width { get; private set; }
-        public int Height { get; private set; }
+        private readonly string name;
 
-        public AdSize(int width, int height) { Width = width; Height = height; }
+        private AdSize(string name) { this.name = name; }
 
-        public override string ToString() { return Width + "x" + Height; }
+        public override string ToString() { return name; }
     }
 
     public class AdRequest
@@ -88,6 +88,7 @@ namespace GoogleMobileAds.Api
     {
         private readonly string adUnitId;
         private bool loaded;
+        private bool shown;
 
         public event EventHandler<EventArgs> AdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> AdFailedToLoad;
@@ -95,13 +96,15 @@ namespace GoogleMobileAds.Api
         public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 
         // Answers at once: no network, no ad.
+        // A shown interstitial is used up: it loads no other ad.
         public void LoadAd(AdRequest request)
         {
-            if (UnityEngine.Application.internetReachability == UnityEngine.NetworkReachability.NotReachable)
+            string error = shown ? "Already shown" : UnityEngine.Application.internetReachability == UnityEngine.NetworkReachability.NotReachable ? "No network" : null;
+            if (error != null)
             {
-                ShownAds.Print(string.Format("interstitial \"{0}\" failed to load: No network", adUnitId));
+                ShownAds.Print(string.Format("interstitial \"{0}\" failed to load: {1}", adUnitId, error));
                 EventHandler<AdFailedToLoadEventArgs> failed = AdFailedToLoad;
-                if (failed != null) failed(this, new AdFailedToLoadEventArgs { Message = "No network" });
+                if (failed != null) failed(this, new AdFailedToLoadEventArgs { Message = error });
                 return;
             }
             loaded = true;
@@ -120,6 +123,7 @@ namespace GoogleMobileAds.Api
                 return;
             }
             loaded = false;
+            shown = true;
             ShownAds.Print(string.Format("interstitial \"{0}\" shown", adUnitId));
         }
     }

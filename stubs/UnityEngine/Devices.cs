@@ -216,7 +216,7 @@ namespace UnityEngine
     }
 
     /// <summary>The Android bridge: every object answers the screen layout from the SCREEN_LAYOUT setting.</summary>
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         public static int screenLayout = Settings.Int("SCREEN_LAYOUT", 2);
         protected readonly string className;
@@ -225,6 +225,7 @@ namespace UnityEngine
         public T Call<T>(string method, params object[] args) { return Answer<T>(method); }
         public T Get<T>(string field) { return Answer<T>(field); }
         public T GetStatic<T>(string field) { return Answer<T>(field); }
+        public void Dispose() { }
 
         T Answer<T>(string member)
         {

@@ -105,6 +105,12 @@ namespace VoxelBusters.NativePlugins
 
         public void ReportProgressWithID(string id, double points, Action<bool, string> onCompletion)
         {
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                NPBinding.Print(string.Format("progress to achievement \"{0}\" failed: no network", id));
+                if (onCompletion != null) onCompletion(false, "No network");
+                return;
+            }
             NPBinding.Print(string.Format(CultureInfo.InvariantCulture, "progress {0} reported to achievement \"{1}\"", points, id));
             progress[id] = points;
             if (onCompletion != null) onCompletion(true, null);
