@@ -229,10 +229,9 @@ public class FloorSet : MonoBehaviour {
 	
 	private void Shuffle(float[] array)
 	{
-		for (int i = array.Length - 1; i > 1; i--) {
-			// Random.Range excludes its maximum. With 4 entries, i = 3 swaps with 0 or 1 and i = 2
-			// swaps with 0.
-			int random = Random.Range(0, i-1);
+		for (int i = array.Length - 1; i > 0; i--) {
+			// Random.Range excludes its maximum, so entry i swaps with any of 0 to i, itself too.
+			int random = Random.Range(0, i+1);
 			float temp = array[random];
 			array[random] = array[i];
 			array[i] = temp;

@@ -53,7 +53,7 @@ public class PlayTests
     [Fact]
     public void Job7_FloorsOpenTheirDoorsAndChainsFollow()
     {
-        using (var p = new Play(9)) // seed: chain, wrap
+        using (var p = new Play(56)) // seed: chain, wrap
         {
             p.ToGame();
             var names = "";
@@ -78,7 +78,7 @@ public class PlayTests
                 }
                 else Assert.Single(f.traps, t => t.activeSelf);
             }
-            Assert.Equal("NormalFloor0 NormalFloor1 MultiRight0 MultiRight1 NormalFloor2 NormalFloor0 ", names);
+            Assert.Equal("NormalFloor0 NormalFloor1 NormalFloor2 MultiRight0 MultiRight1 NormalFloor0 ", names);
             Assert.True(decorated);
             Assert.True(Part(Obj("MultiRight1").GetComponent<FloorSet>(), "WallRight").activeSelf);
             Assert.Matches("door1|secretdoor", p.State());
@@ -114,7 +114,7 @@ public class PlayTests
     [Fact]
     public void Job9_SparkTrapCyclesAndAwlDropsAndRises()
     {
-        using (var p = new Play(6)) // seed: awl, spark
+        using (var p = new Play(15)) // seed: awl, spark
         {
             p.Do("wait 6", "tap PlayGame");
             Walk(p, 2);
@@ -147,8 +147,8 @@ public class PlayTests
     [Theory]
     [InlineData(1, "WaterSplash", "death", 0)]
     [InlineData(2, "SparkCharacter", "spark", 65)]
-    [InlineData(14, "Destroy0", "death", 0)]
-    [InlineData(15, "Burn", "fireball", 0)]
+    [InlineData(16, "Destroy0", "death", 0)]
+    [InlineData(6, "Burn", "fireball", 0)]
     public void Job9_TrapKillsWithItsDeathKind(int seed, string shown, string sound, float yaw)
     {
         using (var p = new Play(seed)) // seeds: one kind each
@@ -168,8 +168,8 @@ public class PlayTests
     }
 
     [Theory]
-    [InlineData(5, 1.04f)] // seed: spark on the left
-    [InlineData(6, -1.04f)] // seed: spark on the right
+    [InlineData(24, 1.04f)] // seed: spark on the left
+    [InlineData(15, -1.04f)] // seed: spark on the right
     public void Job9_SparkThrowsThePlayerAwayFromTheTrap(int seed, float x)
     {
         using (var p = new Play(seed))
@@ -184,7 +184,7 @@ public class PlayTests
     [Fact]
     public void Job10_CoinOnTheSeventhMoveIsCollected()
     {
-        using (var p = new Play(3)) // seed: seven safe moves
+        using (var p = new Play(13)) // seed: seven safe moves
         {
             Walk(p.ToGame(), 6);
             Assert.False(p.game.coinObject.activeSelf);
@@ -269,7 +269,7 @@ public class PlayTests
     [Fact]
     public void Collision_OpenWayLockedSideAndUndecidedSide()
     {
-        using (var p = new Play()) // seed: up undecided
+        using (var p = new Play(3)) // seed: up undecided
         {
             p.ToGame().Do("key up", "wait 0.3", "key up", "wait 0.3");
             Assert.Equal(1, p.record.score);
