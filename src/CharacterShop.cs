@@ -56,7 +56,7 @@ public class CharacterShop : BaseState
     }
     void InitButton()
     {
-        currentIndex = (int)RecordManager.instance.characterIndex;
+        currentIndex = RecordManager.instance.characterIndex;
         nameLabel.text = names[currentIndex];
     }
     void UpdateButton()
@@ -73,7 +73,7 @@ public class CharacterShop : BaseState
             UpdateCharacterMaterial(i);
         // Centering waits a frame so the grid has laid out its children first.
         yield return new WaitForEndOfFrame();
-        _centerOnChild.CenterOn(_children[(int)RecordManager.instance.characterIndex]);
+        _centerOnChild.CenterOn(_children[RecordManager.instance.characterIndex]);
     }
     public void UpdateCharacterMaterial(int index)
     {

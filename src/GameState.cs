@@ -900,7 +900,7 @@ public class GameState : BaseState
 		}
 		
     // characterIndex must be a valid index into charactersResult.
-    int characterIndex = (int)RecordManager.instance.characterIndex;
+    int characterIndex = RecordManager.instance.characterIndex;
     lastPlayeredCharacter = charactersResult[characterIndex];
 		lastPlayeredCharacter.SetActive(true);
     
@@ -1079,7 +1079,7 @@ public class GameState : BaseState
   private void FreeGiftCheck()
   {
     // The index is clamped so that players beyond the table keep the last gap of 360 minutes.
-    int freeGiftIndex = Mathf.Min((int)RecordManager.instance.freeGiftIndex, freeGiftGap.Length-1);
+    int freeGiftIndex = Mathf.Min(RecordManager.instance.freeGiftIndex, freeGiftGap.Length-1);
     DateTime prevTime = RecordManager.instance.FreeGiftTime();
     
     TimeSpan span = DateTime.Now - prevTime;
@@ -1209,7 +1209,7 @@ public class GameState : BaseState
   
   public void NextFreeGiftTime()
   {
-    int index = Mathf.Min((int)RecordManager.instance.freeGiftIndex, freeGiftGap.Length-1);
+    int index = Mathf.Min(RecordManager.instance.freeGiftIndex, freeGiftGap.Length-1);
     
     // The post-increment records the current gap, while the notification uses the next gap
     // converted to seconds. For example, index 2 records 6, and the notification fires after 30*60

@@ -29,7 +29,7 @@ public class Player : MonoBehaviour
         currentCharacter.SetActive(false);
 
         // The saved character index picks the model, so it must stay within the characters array.
-        currentCharacter = characters[(int)RecordManager.instance.characterIndex];
+        currentCharacter = characters[RecordManager.instance.characterIndex];
         currentCharacter.SetActive (true);
 
 		canNotDeadState = false;

@@ -37,7 +37,7 @@ public class PlayerDeadParticle : MonoBehaviour
         SoundManager.instance.PlaySFX(SFX.DEATH);
 
 		// Needs one destroy effect for every valid character index.
-		int characterIdx = (int)RecordManager.instance.characterIndex; 
+		int characterIdx = RecordManager.instance.characterIndex; 
 		
 		destroyParticle[characterIdx].transform.position = position;
 		destroyParticle[characterIdx].SetActive(true);

@@ -63,7 +63,7 @@ public class RecordManager : MonoBehaviour
         {
             _coin = value;
             // Negative totals clamp to 0, e.g. 5 coins minus 8 stores 0.
-            if((int)_coin <= 0) _coin = 0; 
+            if(_coin <= 0) _coin = 0; 
 
             coinLabel.text = string.Empty + _coin;
         }
@@ -166,8 +166,8 @@ public class RecordManager : MonoBehaviour
         ObscuredPrefs.SetInt("characterIndex", characterIndex);
 
         // Saving also reports the current score to the game services.
-        GameServiceManager.instance.ReportScore((int)instance.score);
-        GameServiceManager.instance.ReportPointProgress((int)instance.score);
+        GameServiceManager.instance.ReportScore(instance.score);
+        GameServiceManager.instance.ReportPointProgress(instance.score);
     }
 
     private ObscuredBool[] _characterIndx = new ObscuredBool[300];
