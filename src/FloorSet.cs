@@ -177,7 +177,7 @@ public class FloorSet : MonoBehaviour {
 		int openWayIndex = (int)newOpenWay;
 		// In half of the cases the open way has no visible frame. Its open effect still appears at
 		// the end, with the secret-door sound.
-		bool showWayDoor = Random.Range(0, 10) < 5? true : false;
+		bool showWayDoor = Random.Range(0, 10) < 5;
 		if (!showWayDoor) {
 			doorFrameSet[openWayIndex].SetActive(false);
 			doorSet[openWayIndex].SetActive(false);
@@ -266,14 +266,12 @@ public class FloorSet : MonoBehaviour {
 	public IEnumerator DoorRandomActive (GameObject obj, GameObject doorFrame, GameObject door, bool activeState, float time, bool soundDoor, bool showDoor) {
 		float deltaTime = 0;
 		Vector3 temp = doorFrame.transform.localPosition;
-		float randomTime = time;
 		// The frame shakes up to 0.08 along its right axis, and the door follows, until time runs
 		// out. A zero time skips straight to the final state.
-		while (deltaTime < randomTime)
+		while (deltaTime < time)
 		{
 			deltaTime += Time.deltaTime;
-			Vector3 shakeValue = Vector3.zero;
-			shakeValue = doorFrame.transform.right * Random.Range(-0.08f, 0.08f);
+			Vector3 shakeValue = doorFrame.transform.right * Random.Range(-0.08f, 0.08f);
 			doorFrame.transform.localPosition = temp + shakeValue;
 			door.transform.localPosition = doorFrame.transform.localPosition;
 			yield return new WaitForEndOfFrame();			

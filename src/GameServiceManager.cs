@@ -157,9 +157,7 @@ public class GameServiceManager : MonoBehaviour
 
 	private Achievement	CreateAchievement(string _achievementID)
 	{
-		Achievement achievement = NPBinding.GameServices.CreateAchievementWithID(_achievementID);
-
-		return achievement;
+		return NPBinding.GameServices.CreateAchievementWithID(_achievementID);
 	}
 
     /// <summary>

@@ -28,9 +28,9 @@ public class LocalPushTest : MonoBehaviour
 		//====================================================================================================
 		if (GUI.Button(new Rect(10, 120, 100, 100), "Push Imme"))
 		{
-            // The returned request ID is kept only in a local and then dropped, so in this class
-            // "Cancel All Noti" is the only way to cancel.
-            string notificationReqID = NPBinding.NotificationService.ScheduleLocalNotification(CreateNotification(1, eNotificationRepeatInterval.NONE));
+            // The returned request ID is dropped, so in this class "Cancel All Noti" is the only way
+            // to cancel.
+            NPBinding.NotificationService.ScheduleLocalNotification(CreateNotification(1, eNotificationRepeatInterval.NONE));
         }
 		
 		//====================================================================================================
@@ -38,7 +38,7 @@ public class LocalPushTest : MonoBehaviour
 		//====================================================================================================
 		if (GUI.Button(new Rect(10, 230, 100, 100), "Push After 10 sec"))
 		{
-			string notificationReqID = NPBinding.NotificationService.ScheduleLocalNotification(CreateNotification(10, eNotificationRepeatInterval.NONE));
+			NPBinding.NotificationService.ScheduleLocalNotification(CreateNotification(10, eNotificationRepeatInterval.NONE));
 		}
 
         //====================================================================================================
@@ -46,7 +46,7 @@ public class LocalPushTest : MonoBehaviour
         //====================================================================================================
         if (GUI.Button(new Rect(10, 340, 100, 100), "Push After 60 sec"))
         {
-            string notificationReqID = NPBinding.NotificationService.ScheduleLocalNotification(CreateNotification(60, eNotificationRepeatInterval.NONE));
+            NPBinding.NotificationService.ScheduleLocalNotification(CreateNotification(60, eNotificationRepeatInterval.NONE));
         }
         //====================================================================================================
         // Button for cancelling all local notification.

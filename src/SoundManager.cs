@@ -111,9 +111,7 @@ public class SoundManager : MonoBehaviour
 
 	public void PlaySFX(SFX clip)
 	{
-		AudioClip temp = sfx[(int)clip];
-
-		PlaySFX2DProcess(temp);
+		PlaySFX2DProcess(sfx[(int)clip]);
 	}
 	
 	void PlaySFX2DProcess(AudioClip	clip)
