@@ -59,7 +59,7 @@ public class BonusCharacter : MonoBehaviour {
 		newCharacterParticle.SetActive(false);
 		priceLabel.text = price + ":c";
 		
-		CheckFunc();
+		UpdateCoinButton();
 		// Disabling the object stops its coroutines, so the handle is cleared here to keep an
 		// interrupted draw from blocking later taps.
 		openBoxProcessFuncState = null;
@@ -92,11 +92,11 @@ public class BonusCharacter : MonoBehaviour {
 			character.SetActive(false);
 			charactersTween[lastCharacter].gameObject.SetActive(false);
 			anim.gameObject.SetActive(true);
-			// Coins are taken before the animation plays. The CheckFunc call after it hides the
-			// coin button if the rest no longer covers price.
+			// Coins are taken before the animation plays. The UpdateCoinButton call after it hides
+			// the coin button if the rest no longer covers price.
 			RecordManager.instance.coin -= price;
 			openBoxProcessFuncState = StartCoroutine (OpenBoxProcess());
-			CheckFunc();
+			UpdateCoinButton();
 		}
 
 	}
@@ -155,7 +155,7 @@ public class BonusCharacter : MonoBehaviour {
 		return randomCharacter;
 	}
 	
-	void CheckFunc () {
+	void UpdateCoinButton () {
 		if (RecordManager.instance.coin >= price) {
 			buttonCoin.SetActive(true);
 		} else {

@@ -265,19 +265,19 @@ public class FloorSet : MonoBehaviour {
 	
 	public IEnumerator DoorRandomActive (GameObject obj, GameObject doorFrame, GameObject door, bool activeState, float time, bool soundDoor, bool showDoor) {
 		float deltaTime = 0;
-		Vector3 temp = doorFrame.transform.localPosition;
+		Vector3 framePos = doorFrame.transform.localPosition;
 		// The frame shakes up to 0.08 along its right axis, and the door follows, until time runs
 		// out. A zero time skips straight to the final state.
 		while (deltaTime < time)
 		{
 			deltaTime += Time.deltaTime;
 			Vector3 shakeValue = doorFrame.transform.right * Random.Range(-0.08f, 0.08f);
-			doorFrame.transform.localPosition = temp + shakeValue;
+			doorFrame.transform.localPosition = framePos + shakeValue;
 			door.transform.localPosition = doorFrame.transform.localPosition;
 			yield return new WaitForEndOfFrame();			
 		}
-		doorFrame.transform.localPosition = temp;
-		door.transform.localPosition = temp;
+		doorFrame.transform.localPosition = framePos;
+		door.transform.localPosition = framePos;
 		obj.SetActive(activeState);
 		// The door mesh is always hidden at the end, whether the effect was turned on or off.
 		door.SetActive(false);

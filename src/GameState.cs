@@ -68,7 +68,7 @@ public class GameState : BaseState
   public GameObject characterPanel;
   
   public GameObject[] charactersResult;
-  private GameObject lastPlayeredCharacter;
+  private GameObject lastPlayedCharacter;
   
   public GameObject winAprizeMenu;
   public GameObject earnCoinMenu;
@@ -894,15 +894,15 @@ public class GameState : BaseState
   }
   private void ResultUiOnOff(bool state)
   {
-    if( lastPlayeredCharacter != null )
+    if( lastPlayedCharacter != null )
 		{
-			lastPlayeredCharacter.SetActive(false);
+			lastPlayedCharacter.SetActive(false);
 		}
 		
     // characterIndex must be a valid index into charactersResult.
     int characterIndex = RecordManager.instance.characterIndex;
-    lastPlayeredCharacter = charactersResult[characterIndex];
-		lastPlayeredCharacter.SetActive(true);
+    lastPlayedCharacter = charactersResult[characterIndex];
+		lastPlayedCharacter.SetActive(true);
     
 		resultObject.SetActive(state);
 		

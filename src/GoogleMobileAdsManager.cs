@@ -184,17 +184,17 @@ public class GoogleMobileAdsManager : MonoBehaviour
 	
 	private void CheckDeviceForAdsHeight()
 	{
-		AndroidJavaClass class1 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		
-		AndroidJavaObject obj1 = class1.GetStatic<AndroidJavaObject> ("currentActivity");
-		AndroidJavaObject obj2 = obj1.Call<AndroidJavaObject>("getResources");
-		AndroidJavaObject obj3 = obj2.Call<AndroidJavaObject>("getConfiguration");
+		AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject> ("currentActivity");
+		AndroidJavaObject resources = activity.Call<AndroidJavaObject>("getResources");
+		AndroidJavaObject configuration = resources.Call<AndroidJavaObject>("getConfiguration");
 
-		bool isTablet = IsTablet(obj3.Get<int>("screenLayout"));
-		obj3.Dispose();
-		obj2.Dispose();
-		obj1.Dispose();
-		class1.Dispose();
+		bool isTablet = IsTablet(configuration.Get<int>("screenLayout"));
+		configuration.Dispose();
+		resources.Dispose();
+		activity.Dispose();
+		unityPlayer.Dispose();
 		if(isTablet)
 		{
 			useHeight = 90;

@@ -97,10 +97,10 @@ public class RecordManager : MonoBehaviour
         tuto = ObscuredPrefs.GetBool("tuto", false);
         
         // Character 0 is owned by default. Ownership slots run 0 to 299.
-        _characterIndx[0] = ObscuredPrefs.GetBool("character_0", true);
+        _ownedCharacters[0] = ObscuredPrefs.GetBool("character_0", true);
         for (int i = 1; i < 300; i++)
         {
-            _characterIndx[i] = ObscuredPrefs.GetBool("character_" + i, false);
+            _ownedCharacters[i] = ObscuredPrefs.GetBool("character_" + i, false);
         }
         
         // -1 marks a first run. The parts default to now, and NextFreeGiftTime(0) saves now and
@@ -170,16 +170,16 @@ public class RecordManager : MonoBehaviour
         GameServiceManager.instance.ReportPointProgress(instance.score);
     }
 
-    private ObscuredBool[] _characterIndx = new ObscuredBool[300];
+    private ObscuredBool[] _ownedCharacters = new ObscuredBool[300];
 
     public bool HaveCharacter(int index)
     {
-        return _characterIndx[index];
+        return _ownedCharacters[index];
     }
 
     public void SaveCharacter(int index)
     {
-        _characterIndx[index] = true;
+        _ownedCharacters[index] = true;
         ObscuredPrefs.SetBool("character_" + index, true);
         // Coins are saved together with the unlock so both are stored at the same moment.
         ObscuredPrefs.SetInt("coin", coin);

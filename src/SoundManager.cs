@@ -76,15 +76,15 @@ public class SoundManager : MonoBehaviour
 	
 	public void PlayMusic(MUSIC clip)
 	{
-		AudioClip temp = musics[(int)clip];
-		if (temp == null)
+		AudioClip music = musics[(int)clip];
+		if (music == null)
 			return;
 		
 		// The same clip already playing is not restarted.
-		if (mainAudio.clip == temp && mainAudio.isPlaying)
+		if (mainAudio.clip == music && mainAudio.isPlaying)
 			return;
 			
-		mainAudio.clip = temp;
+		mainAudio.clip = music;
 		mainAudio.loop =  true;
 		mainAudio.volume = 1.0f;
 		mainAudio.Play();

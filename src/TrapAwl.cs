@@ -12,11 +12,11 @@ public class TrapAwl : MonoBehaviour
     {
         if (Time.realtimeSinceStartup > 5f)
         {
-            StartCoroutine(SparkProcess());
+            StartCoroutine(AwlProcess());
         }
     }
 
-    IEnumerator SparkProcess()
+    IEnumerator AwlProcess()
     {
         float deltaTime = 0f;
 
