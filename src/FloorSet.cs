@@ -150,9 +150,9 @@ public class FloorSet : MonoBehaviour {
 			doorSet[i].SetActive(false);
 		}
 		// The first tile shows only the UP frame, with no door, and the open effect already on.
-		doorFrameSet[0].SetActive(true);
-		doorSet[0].SetActive(false);
-		effectSetOpen[0].SetActive(true);
+		doorFrameSet[(int)MOVEWAY.UP].SetActive(true);
+		doorSet[(int)MOVEWAY.UP].SetActive(false);
+		effectSetOpen[(int)MOVEWAY.UP].SetActive(true);
 		_openWay = MOVEWAY.UP;
 	}
 	
@@ -323,16 +323,16 @@ public class FloorSet : MonoBehaviour {
 		// example). Hiding one wall also hides corners its neighbours use, until Init shows them
 		// again.
 		walls[index].SetActive(state);
-		if (index == 0) {
+		if (index == (int)MOVEWAY.UP) {
 			wallsSide[0].SetActive(state);
 			wallsSide[1].SetActive(state);
-		} else if (index == 1) {
+		} else if (index == (int)MOVEWAY.DOWN) {
 			wallsSide[2].SetActive(state);
 			wallsSide[3].SetActive(state);
-		} else if (index == 2) {
+		} else if (index == (int)MOVEWAY.LEFT) {
 			wallsSide[0].SetActive(state);
 			wallsSide[2].SetActive(state);
-		} else if (index == 3) {
+		} else if (index == (int)MOVEWAY.RIGHT) {
 			wallsSide[1].SetActive(state);
 			wallsSide[3].SetActive(state);
 		}

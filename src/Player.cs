@@ -382,19 +382,19 @@ public class Player : MonoBehaviour
 		// ScaleEnd re-enables the animator and clears canNotDeadState.
 		if (lastMoveWay == MOVEWAY.UP)
 		{
-			transform.localPosition = walls[1];
+			transform.localPosition = walls[(int)MOVEWAY.DOWN];
 		}
 		else if (lastMoveWay == MOVEWAY.LEFT)
 		{
-			transform.localPosition = walls[3];
+			transform.localPosition = walls[(int)MOVEWAY.RIGHT];
 		}
 		else if (lastMoveWay == MOVEWAY.RIGHT)
 		{
-			transform.localPosition = walls[2];
+			transform.localPosition = walls[(int)MOVEWAY.LEFT];
 		}
 		else if (lastMoveWay == MOVEWAY.DOWN)
 		{
-			transform.localPosition = walls[0];
+			transform.localPosition = walls[(int)MOVEWAY.UP];
 		}
 
 		Hashtable hashMove = new Hashtable();
