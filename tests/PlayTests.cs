@@ -25,7 +25,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void Job5_PlayStartsARoundWithTheSavedCharacter()
+    public void PlayStartsARoundWithTheSavedCharacter()
     {
         var first = new Play();
         PlayerPrefs.SetInt("characterIndex", 2);
@@ -51,7 +51,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void Job7_FloorsOpenTheirDoorsAndChainsFollow()
+    public void FloorsOpenTheirDoorsAndChainsFollow()
     {
         using (var p = new Play(56)) // seed: chain, wrap
         {
@@ -87,7 +87,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void Job8_MagmaChasesFromBehindFasterInChainsAndBurns()
+    public void MagmaChasesFromBehindFasterInChainsAndBurns()
     {
         using (var p = new Play(6)) // seed: safe chain
         {
@@ -112,7 +112,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void Job9_SparkTrapCyclesAndAwlDropsAndRises()
+    public void SparkTrapCyclesAndAwlDropsAndRises()
     {
         using (var p = new Play(15)) // seed: awl, spark
         {
@@ -149,7 +149,7 @@ public class PlayTests
     [InlineData(2, "SparkCharacter", "spark", 65)]
     [InlineData(16, "Destroy0", "death", 0)]
     [InlineData(6, "Burn", "fireball", 0)]
-    public void Job9_TrapKillsWithItsDeathKind(int seed, string shown, string sound, float yaw)
+    public void TrapKillsWithItsDeathKind(int seed, string shown, string sound, float yaw)
     {
         using (var p = new Play(seed)) // seeds: one kind each
         {
@@ -170,7 +170,7 @@ public class PlayTests
     [Theory]
     [InlineData(24, 1.04f)] // seed: spark on the left
     [InlineData(15, -1.04f)] // seed: spark on the right
-    public void Job9_SparkThrowsThePlayerAwayFromTheTrap(int seed, float x)
+    public void SparkThrowsThePlayerAwayFromTheTrap(int seed, float x)
     {
         using (var p = new Play(seed))
         {
@@ -182,7 +182,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void Job10_CoinOnTheSeventhMoveIsCollected()
+    public void CoinOnTheSeventhMoveIsCollected()
     {
         using (var p = new Play(13)) // seed: seven safe moves
         {
@@ -203,7 +203,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void Job11_PauseFreezesAndResumeCountsDown()
+    public void PauseFreezesAndResumeCountsDown()
     {
         using (var p = new Play())
         {
@@ -233,7 +233,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void Job11_RoundLeftPausedAfterDeathStartsTheNextRunning()
+    public void RoundLeftPausedAfterDeathStartsTheNextRunning()
     {
         using (var p = new Play())
         {
@@ -247,7 +247,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void Job28_DebugKeysSwitchStates()
+    public void DebugKeysSwitchStates()
     {
         using (var p = new Play())
         {

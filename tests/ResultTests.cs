@@ -22,7 +22,7 @@ public class ResultTests
     static Play Start(int coin = -1) { return Die(new Play().Do("wait 3.1"), 0, coin); }
 
     [Fact]
-    public void Job12_DeathShowsResults()
+    public void DeathShowsResults()
     {
         using (var p = new Play().Do("wait 3.1", "tap PlayGame"))
         {
@@ -51,7 +51,7 @@ public class ResultTests
     [Theory]
     [InlineData(ShowResult.Finished, 30)]
     [InlineData(ShowResult.Skipped, 0)]
-    public void Job13_RewardedVideo(ShowResult result, int coins)
+    public void RewardedVideoGivesCoinsWhenFinished(ShowResult result, int coins)
     {
         var old = Advertisement.showResult;
         Advertisement.showResult = result;
@@ -68,7 +68,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void Job14_FreeGift()
+    public void FreeGiftBoxShakesOpensAndGivesCoins()
     {
         using (var p = Start().Do("tap ShowFreeGift", "wait 0.5"))
         {
@@ -93,7 +93,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void Job15_BonusCharacter()
+    public void BonusDrawGivesACharacterToPlay()
     {
         using (var p = Start(500).Do("tap ShowFreeCharacter"))
         {
@@ -138,7 +138,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void Job16_BackToTitle()
+    public void BackToTitleShowsAnInterstitialEveryFourthTime()
     {
         using (var p = Start(500).Do("tap ShowFreeCharacter", "key esc"))
         {
@@ -155,7 +155,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void Job17_ServiceUIs()
+    public void LeaderboardAndAchievementsUIsOpen()
     {
         using (var p = Start().Do("tap ShowLeaderBoard", "tap ShowAchievements"))
         {
@@ -165,7 +165,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void Job19_RateUs()
+    public void RateUsOpensTheStoreAndHides()
     {
         using (var p = Start().Do("tap ShowReview"))
         {
@@ -176,7 +176,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void Job20_Persistence()
+    public void SavesSurviveARestart()
     {
         int coin, n;
         DateTime gift;
@@ -201,7 +201,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void Job22_LocalPushPanel()
+    public void LocalPushPanelSchedulesAndCancels()
     {
         using (var p = new Play().Do("wait 3.1", "click 10 10", "click 10 120", "click 10 230", "click 10 340"))
         {
@@ -216,7 +216,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void Job23_BillingPanel()
+    public void BillingPanelRequestsRestoresAndBuys()
     {
         using (var p = new Play().Do("wait 3.1", "click 310 10", "click 310 120", "click 310 230", "click 310 340"))
         {
@@ -229,7 +229,7 @@ public class ResultTests
     }
 
     [Fact]
-    public void Job24_Sharing()
+    public void ShareSendsTheStoreLinkAndScreenshot()
     {
         const string share = "share \"What a great raider!\" url \"https://play.google.com/store/apps/details?id=com.samplestudio.SwipeMeOut\" with ";
         using (var p = Start(500).Do("tap ShowFreeCharacter", "tap TapToGetCharacter", "wait 1.2", "tap ShowShareDialog"))

@@ -3,7 +3,7 @@ using Xunit;
 public class StartTests
 {
     [Fact]
-    public void Job1_LogoScreensThenTitle()
+    public void LogoScreensThenTitle()
     {
         using (var p = new Play())
         {
@@ -17,7 +17,7 @@ public class StartTests
     }
 
     [Fact]
-    public void Job6_MoveIntoTheOpenWayScoresOne()
+    public void MoveIntoTheOpenWayScoresOne()
     {
         using (var p = new Play())
         {

@@ -57,7 +57,7 @@ public class TitleTests
     static bool Popup(Play p) { return p.scene.app.newGameLinkImage.popup.activeInHierarchy; }
 
     [Fact]
-    public void Job2_TitleImagesChainSignInAndBanner()
+    public void TitleImagesChainSignInAndBanner()
     {
         using (var p = new Play())
         {
@@ -94,7 +94,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void Job3_PromoPopupTapOpensLinkAndCloses()
+    public void PromoPopupTapOpensLinkAndCloses()
     {
         using (new Promo(Text))
         using (var p = new Play())
@@ -142,7 +142,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void Job4_OptionsToggleLabelsMuteSaveAndBack()
+    public void OptionsToggleLabelsMuteSaveAndBack()
     {
         using (var p = new Play())
         {
@@ -179,7 +179,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void Job18_ShopBrowsesSelectsOwnedAndGoesBack()
+    public void ShopBrowsesSelectsOwnedAndGoesBack()
     {
         using (var p = new Play())
         {
@@ -205,7 +205,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void Job21_MusicLoopsEffectsRoundRobinFadeOut()
+    public void MusicLoopsEffectsRoundRobinFadeOut()
     {
         using (var p = new Play())
         {
@@ -232,7 +232,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void Job25_AdsDemoButtonsAndAdsHeight()
+    public void AdsDemoButtonsAndAdsHeight()
     {
         int layout = AndroidJavaObject.screenLayout;
         Environment.SetEnvironmentVariable("ADS_DEMO", "1");
@@ -269,7 +269,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void Job26_AnalyticsStartHitAndLogCalls()
+    public void AnalyticsStartHitAndLogCalls()
     {
         using (var p = new Play())
         {
@@ -285,7 +285,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void Job27_CoinTurnsLavaScrollsShopButtonBlinks()
+    public void CoinTurnsLavaScrollsShopButtonBlinks()
     {
         using (var p = new Play())
         {
@@ -308,7 +308,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void Job27_BackgroundAndViewportFollowCameras()
+    public void BackgroundAndViewportFollowCameras()
     {
         using (var p = new Play())
         {
@@ -332,7 +332,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void Job27_ShopCharacterGrowsNearCentre()
+    public void ShopCharacterGrowsNearCentre()
     {
         using (var p = new Play())
         {
@@ -349,7 +349,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void Job27_DoorOpeningPopsEffectsPicksDecoPulsesTint()
+    public void DoorOpeningPopsEffectsPicksDecoPulsesTint()
     {
         using (var p = new Play(3)) // seed: two decos
         {
@@ -391,7 +391,7 @@ public class TitleTests
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void Job27_DeathParticleHidesNewBestSoundUnlessMuted(bool muted)
+    public void DeathParticleHidesNewBestSoundUnlessMuted(bool muted)
     {
         using (var p = new Play())
         {
@@ -409,7 +409,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void Job27_TitleFieldSideWallsHideAndShow()
+    public void TitleFieldSideWallsHideAndShow()
     {
         using (var p = new Play())
         {
