@@ -419,26 +419,25 @@ public class GameState : BaseState
     player.HideCharacter();
     
     // There are four separate tables because each target gets a different coordinate. All of them
-    // use player.moveTime so they finish together. Only arg4, the player's tween, calls
-    // MoveComplete.
-    Hashtable arg1 = new Hashtable();
-    arg1.Add("time", player.moveTime);
-    arg1.Add("easetype", iTween.EaseType.easeOutQuad);
-    arg1.Add("islocal", true);
-    Hashtable arg2 = new Hashtable();
-    arg2.Add("time", player.moveTime);
-    arg2.Add("easetype", iTween.EaseType.easeOutQuad);
-    arg2.Add("islocal", true);
-    Hashtable arg3 = new Hashtable();
-    arg3.Add("time", player.moveTime);
-    arg3.Add("easetype", iTween.EaseType.easeOutQuad);
-    arg3.Add("islocal", true);
-    Hashtable arg4 = new Hashtable();
-    arg4.Add("time", player.moveTime);
-    arg4.Add("easetype", iTween.EaseType.easeOutQuad);
-    arg4.Add("islocal", true);
-    arg4.Add("oncomplete", "MoveComplete");
-    arg4.Add("oncompletetarget", gameObject);
+    // use player.moveTime so they finish together. Only playerMove calls MoveComplete.
+    Hashtable centerMove = new Hashtable();
+    centerMove.Add("time", player.moveTime);
+    centerMove.Add("easetype", iTween.EaseType.easeOutQuad);
+    centerMove.Add("islocal", true);
+    Hashtable magmaMove = new Hashtable();
+    magmaMove.Add("time", player.moveTime);
+    magmaMove.Add("easetype", iTween.EaseType.easeOutQuad);
+    magmaMove.Add("islocal", true);
+    Hashtable nextMove = new Hashtable();
+    nextMove.Add("time", player.moveTime);
+    nextMove.Add("easetype", iTween.EaseType.easeOutQuad);
+    nextMove.Add("islocal", true);
+    Hashtable playerMove = new Hashtable();
+    playerMove.Add("time", player.moveTime);
+    playerMove.Add("easetype", iTween.EaseType.easeOutQuad);
+    playerMove.Add("islocal", true);
+    playerMove.Add("oncomplete", "MoveComplete");
+    playerMove.Add("oncompletetarget", gameObject);
     
     Vector3 playerPos = player.transform.localPosition;
     Vector3 floorPos = centerObj.transform.localPosition;
@@ -447,57 +446,57 @@ public class GameState : BaseState
     {
       // The current floor slides one 8-unit slot away from the move, and the next floor slides
       // from 8 to 0. Inside a multi chain the magma slides 6 instead of 8.
-      arg1.Add("z", -8f);
-      arg3.Add("z", 0f);
-			arg4.Add("z", -2.88f);
+      centerMove.Add("z", -8f);
+      nextMove.Add("z", 0f);
+			playerMove.Add("z", -2.88f);
       if( !multiProgress )
       {
-        arg2.Add("z", -8f);
+        magmaMove.Add("z", -8f);
       }else
       {
-        arg2.Add("z", -6f);
+        magmaMove.Add("z", -6f);
       }
       
       floorPos.z = 8;
     }else if( player.lastMoveWay == MOVEWAY.DOWN )
     {
-      arg1.Add("z", 8f);
-      arg3.Add("z", 0f);
-			arg4.Add("z", 2.88f);
+      centerMove.Add("z", 8f);
+      nextMove.Add("z", 0f);
+			playerMove.Add("z", 2.88f);
       if( !multiProgress )
       {
-        arg2.Add("z", 8f);
+        magmaMove.Add("z", 8f);
       }else
       {
-        arg2.Add("z", 6f);
+        magmaMove.Add("z", 6f);
       }
       
       floorPos.z = -8;
     }else if( player.lastMoveWay == MOVEWAY.RIGHT )
     {
-      arg1.Add("x", -8f);
-      arg3.Add("x", 0f);
-			arg4.Add("x", -2.88f);
+      centerMove.Add("x", -8f);
+      nextMove.Add("x", 0f);
+			playerMove.Add("x", -2.88f);
       if( !multiProgress )
       {
-        arg2.Add("x", -8f);
+        magmaMove.Add("x", -8f);
       }else
       {
-        arg2.Add("x", -6f);
+        magmaMove.Add("x", -6f);
       }
       
       floorPos.x = 8;
     }else if( player.lastMoveWay == MOVEWAY.LEFT )
     {
-      arg1.Add("x", 8f);
-      arg3.Add("x", 0f);
-			arg4.Add("x", 2.88f);
+      centerMove.Add("x", 8f);
+      nextMove.Add("x", 0f);
+			playerMove.Add("x", 2.88f);
       if( !multiProgress )
       {
-        arg2.Add("x", 8f);
+        magmaMove.Add("x", 8f);
       }else
       {
-        arg2.Add("x", 6f);
+        magmaMove.Add("x", 6f);
       }
       
       floorPos.x = -8;
@@ -507,9 +506,9 @@ public class GameState : BaseState
     nextObj.transform.localPosition = floorPos;
     centerObj.HideWall();
     
-    iTween.MoveTo(centerObj.gameObject, arg1);
-    iTween.MoveTo(magma.gameObject, arg2);
-    iTween.MoveTo(nextObj.gameObject, arg3);
+    iTween.MoveTo(centerObj.gameObject, centerMove);
+    iTween.MoveTo(magma.gameObject, magmaMove);
+    iTween.MoveTo(nextObj.gameObject, nextMove);
     
     // While no coin is showing, the counter grows by one per move. Starting from 0, the coin
     // appears on the seventh move.
@@ -517,13 +516,13 @@ public class GameState : BaseState
     {
       currentPlayCoinNeverShowCount = 0;
       coinObject.SetActive(true);
-      iTween.MoveTo(coinObject.gameObject, arg3);
+      iTween.MoveTo(coinObject.gameObject, nextMove);
     }else
     {
       currentPlayCoinNeverShowCount++;
     }
     
-    iTween.MoveTo(player.gameObject, arg4);
+    iTween.MoveTo(player.gameObject, playerMove);
     
     nextObj.gameObject.SetActive(true);
     
@@ -560,10 +559,10 @@ public class GameState : BaseState
 			
 			if( nextSets.Count > 0 )
 			{
-				Hashtable arg5 = new Hashtable();
-				arg5.Add("time", player.moveTime);
-				arg5.Add("easetype", iTween.EaseType.easeOutQuad);
-				arg5.Add("islocal", true);
+				Hashtable chainMove = new Hashtable();
+				chainMove.Add("time", player.moveTime);
+				chainMove.Add("easetype", iTween.EaseType.easeOutQuad);
+				chainMove.Add("islocal", true);
 				
 				nextSetsIndex++;
 				
@@ -583,8 +582,8 @@ public class GameState : BaseState
 						}
 						// The same table is reused for every set. Hashtable.Add throws on a key
 						// that already exists, so the old coordinate is removed first.
-						arg5.Remove("z");
-						arg5.Add("z", 8f*(i+1-nextSetsIndex));
+						chainMove.Remove("z");
+						chainMove.Add("z", 8f*(i+1-nextSetsIndex));
 					}else if( centerObj.floorSet == FLOORSET.DOWN )
 					{
 						nextSets[i].transform.position = new Vector3(0, 0, -8f*(i+2-nextSetsIndex));
@@ -592,8 +591,8 @@ public class GameState : BaseState
 						{
 							continue;
 						}
-						arg5.Remove("z");
-						arg5.Add("z", -8f*(i+1-nextSetsIndex));
+						chainMove.Remove("z");
+						chainMove.Add("z", -8f*(i+1-nextSetsIndex));
 					}else if( centerObj.floorSet == FLOORSET.LEFT )
 					{
 						nextSets[i].transform.position = new Vector3(-8f*(i+2-nextSetsIndex), 0, 0);
@@ -601,8 +600,8 @@ public class GameState : BaseState
 						{
 							continue;
 						}
-						arg5.Remove("x");
-						arg5.Add("x", -8f*(i+1-nextSetsIndex));
+						chainMove.Remove("x");
+						chainMove.Add("x", -8f*(i+1-nextSetsIndex));
 					}else if( centerObj.floorSet == FLOORSET.RIGHT )
 					{
 						nextSets[i].transform.position = new Vector3(8f*(i+2-nextSetsIndex), 0, 0);
@@ -610,22 +609,22 @@ public class GameState : BaseState
 						{
 							continue;
 						}
-						arg5.Remove("x");
-						arg5.Add("x", 8f*(i+1-nextSetsIndex));
+						chainMove.Remove("x");
+						chainMove.Add("x", 8f*(i+1-nextSetsIndex));
 					}
 					
 					// Only set 0's tween carries the callback, so MoveCompleteForMulti runs once
 					// per step. The key is removed again for the later sets that share this table.
 					if( i == 0 )
 					{
-						arg5.Add("oncomplete", "MoveCompleteForMulti");
-            arg5.Add("oncompletetarget", gameObject);
+						chainMove.Add("oncomplete", "MoveCompleteForMulti");
+            chainMove.Add("oncompletetarget", gameObject);
 					}else
 					{
-						arg5.Remove("oncomplete");
+						chainMove.Remove("oncomplete");
 					}
 					
-					iTween.MoveTo(nextSets[i].gameObject, arg5);
+					iTween.MoveTo(nextSets[i].gameObject, chainMove);
 				}
 			}
     }else if( nextObj.nextSet.Length > 0 )
@@ -636,10 +635,10 @@ public class GameState : BaseState
       
       nextSets.Add(nextObj.nextSet[0]);
       
-      Hashtable arg5 = new Hashtable();
-      arg5.Add("time", player.moveTime);
-      arg5.Add("easetype", iTween.EaseType.easeOutQuad);
-      arg5.Add("islocal", true);
+      Hashtable chainMove = new Hashtable();
+      chainMove.Add("time", player.moveTime);
+      chainMove.Add("easetype", iTween.EaseType.easeOutQuad);
+      chainMove.Add("islocal", true);
       
       for( int i = 1 ; i < nextObj.nextSet.Length ; i++ )
       {
@@ -649,26 +648,26 @@ public class GameState : BaseState
           // The chain starts with nextSetsIndex 1, so entry i starts at 8*(i+1) and moves to 8*i.
           // For example, entry 1 goes from 16 to 8. Entry 0 is not moved by this loop.
           nextSets[i].transform.position = new Vector3(0, 0, 8f*(i+2-nextSetsIndex));
-          arg5.Remove("z");
-          arg5.Add("z", 8f*(i+1-nextSetsIndex));
+          chainMove.Remove("z");
+          chainMove.Add("z", 8f*(i+1-nextSetsIndex));
         }else if( nextObj.floorSet == FLOORSET.DOWN )
         {
           nextSets[i].transform.position = new Vector3(0, 0, -8f*(i+2-nextSetsIndex));
-          arg5.Remove("z");
-          arg5.Add("z", -8f*(i+1-nextSetsIndex));
+          chainMove.Remove("z");
+          chainMove.Add("z", -8f*(i+1-nextSetsIndex));
         }else if( nextObj.floorSet == FLOORSET.LEFT )
         {
           nextSets[i].transform.position = new Vector3(-8f*(i+2-nextSetsIndex), 0, 0);
-          arg5.Remove("x");
-          arg5.Add("x", -8f*(i+1-nextSetsIndex));
+          chainMove.Remove("x");
+          chainMove.Add("x", -8f*(i+1-nextSetsIndex));
         }else if( nextObj.floorSet == FLOORSET.RIGHT )
         {
           nextSets[i].transform.position = new Vector3(8f*(i+2-nextSetsIndex), 0, 0);
-          arg5.Remove("x");
-          arg5.Add("x", 8f*(i+1-nextSetsIndex));
+          chainMove.Remove("x");
+          chainMove.Add("x", 8f*(i+1-nextSetsIndex));
         }
         
-        iTween.MoveTo(nextSets[i].gameObject, arg5);
+        iTween.MoveTo(nextSets[i].gameObject, chainMove);
       }
       
       for( int i = 0 ; i < nextSets.Count ; i++ )
@@ -686,10 +685,10 @@ public class GameState : BaseState
 			if( nextSets.Count > 0 )
 			{
 				multiStart = false;
-				Hashtable arg5 = new Hashtable();
-				arg5.Add("time", player.moveTime);
-				arg5.Add("easetype", iTween.EaseType.easeOutQuad);
-				arg5.Add("islocal", true);
+				Hashtable chainMove = new Hashtable();
+				chainMove.Add("time", player.moveTime);
+				chainMove.Add("easetype", iTween.EaseType.easeOutQuad);
+				chainMove.Add("islocal", true);
 				
 				for( int i = 0 ; i < nextSets.Count ; i++ )
 				{
@@ -700,8 +699,8 @@ public class GameState : BaseState
 						{
 							continue;
 						}
-						arg5.Remove("z");
-						arg5.Add("z", 8f*(i+1-nextSetsIndex));
+						chainMove.Remove("z");
+						chainMove.Add("z", 8f*(i+1-nextSetsIndex));
 					}else if( nextObj.floorSet == FLOORSET.DOWN )
 					{
 						nextSets[i].transform.position = new Vector3(0, 0, -8f*(i+2-nextSetsIndex));
@@ -709,8 +708,8 @@ public class GameState : BaseState
 						{
 							continue;
 						}
-						arg5.Remove("z");
-						arg5.Add("z", -8f*(i+1-nextSetsIndex));
+						chainMove.Remove("z");
+						chainMove.Add("z", -8f*(i+1-nextSetsIndex));
 					}else if( nextObj.floorSet == FLOORSET.LEFT )
 					{
 						nextSets[i].transform.position = new Vector3(-8f*(i+2-nextSetsIndex), 0, 0);
@@ -718,8 +717,8 @@ public class GameState : BaseState
 						{
 							continue;
 						}
-						arg5.Remove("x");
-						arg5.Add("x", -8f*(i+1-nextSetsIndex));
+						chainMove.Remove("x");
+						chainMove.Add("x", -8f*(i+1-nextSetsIndex));
 					}else if( nextObj.floorSet == FLOORSET.RIGHT )
 					{
 						nextSets[i].transform.position = new Vector3(8f*(i+2-nextSetsIndex), 0, 0);
@@ -727,11 +726,11 @@ public class GameState : BaseState
 						{
 							continue;
 						}
-						arg5.Remove("x");
-						arg5.Add("x", 8f*(i+1-nextSetsIndex));
+						chainMove.Remove("x");
+						chainMove.Add("x", 8f*(i+1-nextSetsIndex));
 					}
 					
-					iTween.MoveTo(nextSets[i].gameObject, arg5);
+					iTween.MoveTo(nextSets[i].gameObject, chainMove);
 				}
 			}
     }
